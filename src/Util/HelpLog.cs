@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+
+namespace QmToolPro.Util
+{
+	public class HelpLog
+	{
+		private static readonly object lockobj = new object();
+
+		private static string CreateDir(LogType type)
+		{
+			string text = AppDomain.CurrentDomain.BaseDirectory + "Log";
+			if (!Directory.Exists(text))
+			{
+				Directory.CreateDirectory(text);
+			}
+			string text2 = Path.Combine(text, DateTime.Now.ToString("yyyyMMdd") + type.ToString() + ".txt");
+			if (!File.Exists(text2))
+			{
+				File.Create(text2).Dispose();
+			}
+			return text2;
+		}
+
+		public static void ErrFormat(string msg, Exception ex, params object[] arr)
+		{
+			if (string.IsNullOrEmpty(msg))
+			{
+				return;
+			}
+			lock (lockobj)
+			{
+				try
+				{
+					using (StreamWriter streamWriter = File.AppendText(CreateDir(LogType.ErrorLog)))
+					{
+						string text = string.Empty;
+						if (arr != null && arr.Length != 0)
+						{
+							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + string.Format(msg + ex.Message + "  " + ex.StackTrace, arr) + "\r\n";
+						}
+						else
+						{
+							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + msg + ex.Message + "  " + ex.StackTrace + "\r\n";
+						}
+						streamWriter.WriteLine(text);
+						streamWriter.Close();
+						streamWriter.Dispose();
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		public static void Err(string msg, Exception ex)
+		{
+			ErrFormat(msg, ex, Array.Empty<object>());
+		}
+
+		public static void InfoFormat(string msg, params object[] arr)
+		{
+			InfoTypeFormat(LogType.Log, msg, arr);
+		}
+
+		public static void Info(string msg)
+		{
+			InfoFormat(msg, Array.Empty<object>());
+		}
+
+		public static void InfoTypeFormat(LogType type, string msg, params object[] arr)
+		{
+			if (string.IsNullOrEmpty(msg))
+			{
+				return;
+			}
+			lock (lockobj)
+			{
+				try
+				{
+					using (StreamWriter streamWriter = File.AppendText(CreateDir(type)))
+					{
+						string text = string.Empty;
+						if (arr != null && arr.Length != 0)
+						{
+							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + string.Format(msg, arr) + "\r\n";
+						}
+						else
+						{
+							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + msg + "\r\n";
+						}
+						streamWriter.WriteLine(text);
+						streamWriter.Close();
+						streamWriter.Dispose();
+					}
+				}
+				catch (Exception ex2)
+				{
+					throw ex2;
+				}
+			}
+		}
+	}
+}
