@@ -11,5 +11,9 @@ namespace QmToolPro.Properties
 		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
 
 		public static Settings Default => defaultInstance;
+
+		[ApplicationScopedSetting]
+		[DefaultSettingValue("https://api.example")]
+		public string ApiHost => (string)this["ApiHost"];
 	}
 }

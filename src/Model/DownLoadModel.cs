@@ -1,0 +1,17 @@
+using System;
+
+namespace QmToolPro.Model
+{
+	public class DownLoadModel
+	{
+		public string DownloadUrl { get; set; }
+
+		public string FileName { get; set; }
+
+		public string DescribeName { get; set; }
+
+		public bool Complte { get; set; }
+
+		public Action<string> Download { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace QmToolPro.Util
+{
+	public enum LogType
+	{
+		Log,
+		ErrorLog
+	}
+}
