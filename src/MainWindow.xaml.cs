@@ -294,34 +294,34 @@ namespace QmToolPro
 		{
 			try
 			{
+				Dispatcher.Invoke(delegate
+				{
+					pbarTxt.Text = ".net4.5已安装，3s之后会企迈数店HD";
+				});
+				Thread.Sleep(3000);
+				string text = string.Empty;
+				text = ((!_isAuto) ? (" /D=" + _dir) : ("-AutoInstall=1 -AutoOpen=1 -fakecmd=1 /S /D=" + _dir + " "));
+				QMSystemRepairTool.Util.InstallHelper.InstallExe(fileName, text);
 				MainViewModelShare.Instance.SetpMsg.stepType = 4;
 				MainViewModelShare.Instance.SetpMsg.stepStatus = 1;
 				MainViewModelShare.Instance.SetpMsg.stepReason = "安装成功";
 				QMSystemRepairTool.Util.InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
-				Dispatcher.Invoke(delegate
+				new Thread(() =>
 				{
-					pbarTxt.Text = ".net4.5已安装，3s之后会企迈数店HD";
-					Thread.Sleep(3000);
-					string text = string.Empty;
-					text = ((!_isAuto) ? (" /D=" + _dir) : ("-AutoInstall=1 -AutoOpen=1 -fakecmd=1 /S /D=" + _dir + " "));
-					QMSystemRepairTool.Util.InstallHelper.InstallExe(fileName, text);
-					new Thread(() =>
+					Process[] processesByName = Process.GetProcessesByName("QmToolPro");
+					if (processesByName != null && processesByName.Length != 0)
 					{
-						Process[] processesByName = Process.GetProcessesByName("QmToolPro");
-						if (processesByName != null && processesByName.Length != 0)
+						Process[] array = processesByName;
+						foreach (Process process in array)
 						{
-							Process[] array = processesByName;
-							foreach (Process process in array)
-							{
-								process.Kill();
-							}
+							process.Kill();
 						}
-						Environment.Exit(0);
-					})
-					{
-						IsBackground = true
-					}.Start();
-				});
+					}
+					Environment.Exit(0);
+				})
+				{
+					IsBackground = true
+				}.Start();
 			}
 			catch (Exception ex)
 			{
@@ -412,19 +412,25 @@ namespace QmToolPro
 
 		private List<string> GetDevices()
 		{
-			ManagementObjectCollection managementObjectCollection = new ManagementObjectSearcher(new SelectQuery("select * from win32_logicaldisk")).Get();
 			List<string> list = new List<string>();
-			foreach (ManagementObject item in managementObjectCollection)
+			using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(new SelectQuery("select * from win32_logicaldisk")))
+			using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 			{
-				try
+				foreach (ManagementObject item in managementObjectCollection)
 				{
-					if (item["DriveType"].ToString() == "3")
+					using (item)
 					{
-						list.Add(item["Name"].ToString());
+						try
+						{
+							if (item["DriveType"].ToString() == "3")
+							{
+								list.Add(item["Name"].ToString());
+							}
+						}
+						catch (Exception)
+						{
+						}
 					}
-				}
-				catch (Exception)
-				{
 				}
 			}
 			return list;

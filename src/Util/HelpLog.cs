@@ -37,7 +37,7 @@ namespace QmToolPro.Util
 						string text = string.Empty;
 						if (arr != null && arr.Length != 0)
 						{
-							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + string.Format(msg + ex.Message + "  " + ex.StackTrace, arr) + "\r\n";
+							text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + ":" + string.Format(msg, arr) + ex.Message + "  " + ex.StackTrace + "\r\n";
 						}
 						else
 						{
