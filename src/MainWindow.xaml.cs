@@ -45,8 +45,7 @@ namespace QmToolPro
 				Process[] processesByName = Process.GetProcessesByName("QmToolPro");
 				if (processesByName != null && processesByName.Length != 0)
 				{
-					Process[] array = processesByName;
-					foreach (Process process in array)
+					foreach (Process process in processesByName)
 					{
 						process.Kill();
 					}
@@ -57,7 +56,7 @@ namespace QmToolPro
 
 		private void WinMinClick(object sender, RoutedEventArgs e)
 		{
-			base.WindowState = WindowState.Minimized;
+			WindowState = WindowState.Minimized;
 		}
 
 		private void ClickEvent(object sender, RoutedEventArgs e)
@@ -168,9 +167,9 @@ namespace QmToolPro
 			{
 				if (FileList.Count > 0)
 				{
-					if (FileList.FindAll((DownLoadModel p) => !p.Complte).Count > 0)
+					if (FileList.FindAll(p => !p.Complte).Count > 0)
 					{
-						DownloadFile.Async(FileList.Find((DownLoadModel p) => !p.Complte), ShopProgressBar);
+						DownloadFile.Async(FileList.Find(p => !p.Complte), ShopProgressBar);
 					}
 					else
 					{
@@ -214,7 +213,7 @@ namespace QmToolPro
 							pbarTxt.Text = "正在安装4.5";
 						}));
 						HelpLog.Info("开始安装4.5");
-						QMSystemRepairTool.Util.InstallHelper.InstallNet(FileList[i].FileName);
+						InstallHelper.InstallNet(FileList[i].FileName);
 						HelpLog.Info("结束安装4.5");
 					}
 					else if (FileList[i].DescribeName == "kb3080149")
@@ -224,7 +223,7 @@ namespace QmToolPro
 							pbarTxt.Text = "正在安装kb3080149";
 						}));
 						HelpLog.Info("开始安装kb3080149");
-						QMSystemRepairTool.Util.InstallHelper.Installmsu(FileList[i].FileName);
+						InstallHelper.Installmsu(FileList[i].FileName);
 						HelpLog.Info("结束安装kb3080149");
 					}
 					else
@@ -246,20 +245,20 @@ namespace QmToolPro
 				MainViewModelShare.Instance.SetpMsg.stepType = 2;
 				MainViewModelShare.Instance.SetpMsg.stepStatus = 1;
 				MainViewModelShare.Instance.SetpMsg.stepReason = "下载完成";
-				QMSystemRepairTool.Util.InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
+				InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
 				try
 				{
-					if (FileList.FindAll((DownLoadModel p) => p.Complte).Count <= 0)
+					if (FileList.FindAll(p => p.Complte).Count <= 0)
 					{
 						return;
 					}
-					DownLoadModel downLoadModel = FileList.Find((DownLoadModel p) => p.DescribeName == ".Net4.5");
+					DownLoadModel downLoadModel = FileList.Find(p => p.DescribeName == ".Net4.5");
 					if (downLoadModel != null)
 					{
 						pbarTxt.Text = ".net4.5安装中";
-						if (QMSystemRepairTool.Util.InstallHelper.InstallNet(downLoadModel.FileName))
+						if (InstallHelper.InstallNet(downLoadModel.FileName))
 						{
-							DownLoadModel downLoadModel2 = FileList.Find((DownLoadModel p) => p.DescribeName == "企迈数店HD");
+							DownLoadModel downLoadModel2 = FileList.Find(p => p.DescribeName == "企迈数店HD");
 							if (downLoadModel2 != null)
 							{
 								InstallQm(downLoadModel2.FileName);
@@ -272,7 +271,7 @@ namespace QmToolPro
 					}
 					else
 					{
-						DownLoadModel downLoadModel3 = FileList.Find((DownLoadModel p) => p.DescribeName == "企迈数店HD");
+						DownLoadModel downLoadModel3 = FileList.Find(p => p.DescribeName == "企迈数店HD");
 						if (downLoadModel3 != null)
 						{
 							InstallQm(downLoadModel3.FileName);
@@ -299,20 +298,18 @@ namespace QmToolPro
 					pbarTxt.Text = ".net4.5已安装，3s之后会企迈数店HD";
 				});
 				Thread.Sleep(3000);
-				string text = string.Empty;
-				text = ((!_isAuto) ? (" /D=" + _dir) : ("-AutoInstall=1 -AutoOpen=1 -fakecmd=1 /S /D=" + _dir + " "));
-				QMSystemRepairTool.Util.InstallHelper.InstallExe(fileName, text);
+				string args = _isAuto ? "-AutoInstall=1 -AutoOpen=1 -fakecmd=1 /S /D=" + _dir + " " : " /D=" + _dir;
+				InstallHelper.InstallExe(fileName, args);
 				MainViewModelShare.Instance.SetpMsg.stepType = 4;
 				MainViewModelShare.Instance.SetpMsg.stepStatus = 1;
 				MainViewModelShare.Instance.SetpMsg.stepReason = "安装成功";
-				QMSystemRepairTool.Util.InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
+				InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
 				new Thread(() =>
 				{
 					Process[] processesByName = Process.GetProcessesByName("QmToolPro");
 					if (processesByName != null && processesByName.Length != 0)
 					{
-						Process[] array = processesByName;
-						foreach (Process process in array)
+						foreach (Process process in processesByName)
 						{
 							process.Kill();
 						}
@@ -347,7 +344,7 @@ namespace QmToolPro
 			string[] commandLineArgs = Environment.GetCommandLineArgs();
 			for (int i = 0; i < commandLineArgs.Length; i++)
 			{
-				string[] array = commandLineArgs[i].Split(new char[1] { '=' });
+				string[] array = commandLineArgs[i].Split('=');
 				if (array[0].ToLower() == "-autoinstall" && array.Length > 1 && array[1] == "1")
 				{
 					btnCheckEvn(sender, e);

@@ -56,7 +56,7 @@ namespace QmToolPro.Util
 
 		public static void Err(string msg, Exception ex)
 		{
-			ErrFormat(msg, ex, Array.Empty<object>());
+			ErrFormat(msg, ex);
 		}
 
 		public static void InfoFormat(string msg, params object[] arr)
@@ -66,7 +66,7 @@ namespace QmToolPro.Util
 
 		public static void Info(string msg)
 		{
-			InfoFormat(msg, Array.Empty<object>());
+			InfoFormat(msg);
 		}
 
 		public static void InfoTypeFormat(LogType type, string msg, params object[] arr)
@@ -95,9 +95,9 @@ namespace QmToolPro.Util
 						streamWriter.Dispose();
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					throw ex2;
+					throw ex;
 				}
 			}
 		}
