@@ -9,7 +9,7 @@ namespace QmToolPro
 	{
 		public static readonly MainViewModelShare Instance;
 
-		public LogReportReq SetpMsg = new LogReportReq();
+		public LogReportReq StepMsg = new LogReportReq();
 
 		public string OSDescription { get; set; }
 
@@ -32,8 +32,8 @@ namespace QmToolPro
 			OSDescription = OSHelper.GetOSVersion();
 			DiskInfo = OSHelper.GetDisk();
 			MemoryInfo = OSHelper.GetMemory();
-			SetpMsg.deviceModel = OSDescription;
-			SetpMsg.deviceVersion = Environment.GetEnvironmentVariable("ComputerName") + ":" + Environment.UserName;
+			StepMsg.deviceModel = OSDescription;
+			StepMsg.deviceVersion = Environment.GetEnvironmentVariable("ComputerName") + ":" + Environment.UserName;
 		}
 	}
 }

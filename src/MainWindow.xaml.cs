@@ -89,9 +89,9 @@ namespace QmToolPro
 				if (modelOjb.status)
 				{
 					MainViewModelShare.Instance.BaseMsg = modelOjb.data;
-					MainViewModelShare.Instance.SetpMsg.uniqCode = modelOjb.data.uniqCode;
-					MainViewModelShare.Instance.SetpMsg.sellerId = modelOjb.data.sellerId;
-					MainViewModelShare.Instance.SetpMsg.storeId = modelOjb.data.storeId;
+					MainViewModelShare.Instance.StepMsg.uniqCode = modelOjb.data.uniqCode;
+					MainViewModelShare.Instance.StepMsg.sellerId = modelOjb.data.sellerId;
+					MainViewModelShare.Instance.StepMsg.storeId = modelOjb.data.storeId;
 					grid1.Visibility = Visibility.Collapsed;
 					grid2.Visibility = Visibility.Visible;
 				}
@@ -104,9 +104,9 @@ namespace QmToolPro
 
 		public void CheckEvent()
 		{
-			MainViewModelShare.Instance.SetpMsg.stepType = 2;
-			MainViewModelShare.Instance.SetpMsg.stepStatus = 0;
-			MainViewModelShare.Instance.SetpMsg.stepReason = "开始下载";
+			MainViewModelShare.Instance.StepMsg.stepType = 2;
+			MainViewModelShare.Instance.StepMsg.stepStatus = 0;
+			MainViewModelShare.Instance.StepMsg.stepReason = "开始下载";
 			FileList.Clear();
 			if (!VersionHelper.GetDotNetVersion("4.5.2"))
 			{
@@ -128,7 +128,7 @@ namespace QmToolPro
 			downLoadModel.FileName = System.Windows.Forms.Application.StartupPath + "\\Net4.5.exe";
 			downLoadModel.Download = DownLoad;
 			downLoadModel.DescribeName = ".Net4.5";
-			downLoadModel.Complte = File.Exists(System.Windows.Forms.Application.StartupPath + "\\Net4.5.exe");
+			downLoadModel.Complete = File.Exists(System.Windows.Forms.Application.StartupPath + "\\Net4.5.exe");
 			return downLoadModel;
 		}
 
@@ -146,7 +146,7 @@ namespace QmToolPro
 			downLoadModel.FileName = System.Windows.Forms.Application.StartupPath + "\\kb3080149.msu";
 			downLoadModel.Download = DownLoad;
 			downLoadModel.DescribeName = "kb3080149";
-			downLoadModel.Complte = File.Exists(System.Windows.Forms.Application.StartupPath + "\\kb3080149.msu");
+			downLoadModel.Complete = File.Exists(System.Windows.Forms.Application.StartupPath + "\\kb3080149.msu");
 			return downLoadModel;
 		}
 
@@ -157,7 +157,7 @@ namespace QmToolPro
 			downLoadModel.FileName = System.Windows.Forms.Application.StartupPath + "\\qmsdhd.exe";
 			downLoadModel.Download = DownLoad;
 			downLoadModel.DescribeName = "企迈数店HD";
-			downLoadModel.Complte = File.Exists(System.Windows.Forms.Application.StartupPath + "\\qmsdhd.exe");
+			downLoadModel.Complete = File.Exists(System.Windows.Forms.Application.StartupPath + "\\qmsdhd.exe");
 			return downLoadModel;
 		}
 
@@ -167,9 +167,9 @@ namespace QmToolPro
 			{
 				if (FileList.Count > 0)
 				{
-					if (FileList.FindAll(p => !p.Complte).Count > 0)
+					if (FileList.FindAll(p => !p.Complete).Count > 0)
 					{
-						DownloadFile.Async(FileList.Find(p => !p.Complte), ShopProgressBar);
+						DownloadFile.Async(FileList.Find(p => !p.Complete), ShowProgressBar);
 					}
 					else
 					{
@@ -187,7 +187,7 @@ namespace QmToolPro
 			}
 		}
 
-		private void ShopProgressBar(int value, DownLoadModel downLoadModel)
+		private void ShowProgressBar(int value, DownLoadModel downLoadModel)
 		{
 			if (value > 0 && value <= 100)
 			{
@@ -202,7 +202,7 @@ namespace QmToolPro
 			{
 				for (int i = 0; i < FileList.Count; i++)
 				{
-					if (!FileList[i].Complte)
+					if (!FileList[i].Complete)
 					{
 						continue;
 					}
@@ -242,13 +242,13 @@ namespace QmToolPro
 		{
 			if (string.IsNullOrEmpty(aa))
 			{
-				MainViewModelShare.Instance.SetpMsg.stepType = 2;
-				MainViewModelShare.Instance.SetpMsg.stepStatus = 1;
-				MainViewModelShare.Instance.SetpMsg.stepReason = "下载完成";
-				InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
+				MainViewModelShare.Instance.StepMsg.stepType = 2;
+				MainViewModelShare.Instance.StepMsg.stepStatus = 1;
+				MainViewModelShare.Instance.StepMsg.stepReason = "下载完成";
+				InstallHelper.Upload(MainViewModelShare.Instance.StepMsg);
 				try
 				{
-					if (FileList.FindAll(p => p.Complte).Count <= 0)
+					if (FileList.FindAll(p => p.Complete).Count <= 0)
 					{
 						return;
 					}
@@ -300,10 +300,10 @@ namespace QmToolPro
 				Thread.Sleep(3000);
 				string args = _isAuto ? "-AutoInstall=1 -AutoOpen=1 -fakecmd=1 /S /D=" + _dir + " " : " /D=" + _dir;
 				InstallHelper.InstallExe(fileName, args);
-				MainViewModelShare.Instance.SetpMsg.stepType = 4;
-				MainViewModelShare.Instance.SetpMsg.stepStatus = 1;
-				MainViewModelShare.Instance.SetpMsg.stepReason = "安装成功";
-				InstallHelper.Upload(MainViewModelShare.Instance.SetpMsg);
+				MainViewModelShare.Instance.StepMsg.stepType = 4;
+				MainViewModelShare.Instance.StepMsg.stepStatus = 1;
+				MainViewModelShare.Instance.StepMsg.stepReason = "安装成功";
+				InstallHelper.Upload(MainViewModelShare.Instance.StepMsg);
 				new Thread(() =>
 				{
 					Process[] processesByName = Process.GetProcessesByName("QmToolPro");

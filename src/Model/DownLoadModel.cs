@@ -10,7 +10,7 @@ namespace QmToolPro.Model
 
 		public string DescribeName { get; set; }
 
-		public bool Complte { get; set; }
+		public bool Complete { get; set; }
 
 		public Action<string> Download { get; set; }
 	}

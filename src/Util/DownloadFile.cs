@@ -21,7 +21,7 @@ namespace QmToolPro.Util
 					model.Download(e.Error.Message);
 					return;
 				}
-				model.Complte = true;
+				model.Complete = true;
 				model.Download(string.Empty);
 			};
 			webClient.DownloadFileAsync(new Uri(model.DownloadUrl), model.FileName);

@@ -47,7 +47,7 @@ namespace QmToolPro.Tests
 			new Random(7).NextBytes(bytes);
 			File.WriteAllBytes(Path.Combine(stub.FilesDir, "qmsdhd.exe"), bytes);
 			DownLoadModel model = Download("qmsdhd.exe", out string[] answers, out int progressCalls);
-			Assert.True(model.Complte);
+			Assert.True(model.Complete);
 			Assert.Equal(new[] { string.Empty }, answers);
 			Assert.True(progressCalls > 0);
 			Assert.Equal(bytes, File.ReadAllBytes(model.FileName));
@@ -57,7 +57,7 @@ namespace QmToolPro.Tests
 		public void DownloadOfMissingFileReportsTheError()
 		{
 			DownLoadModel model = Download("missing.exe", out string[] answers, out int progressCalls);
-			Assert.False(model.Complte);
+			Assert.False(model.Complete);
 			Assert.Single(answers);
 			Assert.Contains("404", answers[0]);
 		}

@@ -18,8 +18,8 @@ namespace QmToolPro.Tests
 			DriveInfo[] fixedDrives = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed && d.IsReady).ToArray();
 			Assert.NotEmpty(fixedDrives);
 			Assert.All(fixedDrives, d => Assert.Contains(d.Name + " ", share.DiskInfo));
-			Assert.Equal(share.OSDescription, share.SetpMsg.deviceModel);
-			Assert.Equal(Environment.GetEnvironmentVariable("ComputerName") + ":" + Environment.UserName, share.SetpMsg.deviceVersion);
+			Assert.Equal(share.OSDescription, share.StepMsg.deviceModel);
+			Assert.Equal(Environment.GetEnvironmentVariable("ComputerName") + ":" + Environment.UserName, share.StepMsg.deviceVersion);
 		}
 
 		[Fact]
