@@ -161,9 +161,9 @@ namespace QmToolPro
 			return downLoadModel;
 		}
 
-		private void DownLoad(string aa = "")
+		private void DownLoad(string error = "")
 		{
-			if (string.IsNullOrEmpty(aa))
+			if (string.IsNullOrEmpty(error))
 			{
 				if (FileList.Count > 0)
 				{
@@ -183,7 +183,7 @@ namespace QmToolPro
 			}
 			else
 			{
-				pbarTxt.Text = "下载失败" + aa;
+				pbarTxt.Text = "下载失败" + error;
 			}
 		}
 
@@ -238,9 +238,9 @@ namespace QmToolPro
 			}.Start();
 		}
 
-		private void StartInstall(string aa = "")
+		private void StartInstall(string error = "")
 		{
-			if (string.IsNullOrEmpty(aa))
+			if (string.IsNullOrEmpty(error))
 			{
 				MainViewModelShare.Instance.StepMsg.stepType = 2;
 				MainViewModelShare.Instance.StepMsg.stepStatus = 1;
@@ -258,10 +258,10 @@ namespace QmToolPro
 						pbarTxt.Text = ".net4.5安装中";
 						if (InstallHelper.InstallNet(downLoadModel.FileName))
 						{
-							DownLoadModel downLoadModel2 = FileList.Find(p => p.DescribeName == "企迈数店HD");
-							if (downLoadModel2 != null)
+							DownLoadModel exeModel = FileList.Find(p => p.DescribeName == "企迈数店HD");
+							if (exeModel != null)
 							{
-								InstallQm(downLoadModel2.FileName);
+								InstallQm(exeModel.FileName);
 							}
 						}
 						else
@@ -271,10 +271,10 @@ namespace QmToolPro
 					}
 					else
 					{
-						DownLoadModel downLoadModel3 = FileList.Find(p => p.DescribeName == "企迈数店HD");
-						if (downLoadModel3 != null)
+						DownLoadModel exeModel = FileList.Find(p => p.DescribeName == "企迈数店HD");
+						if (exeModel != null)
 						{
-							InstallQm(downLoadModel3.FileName);
+							InstallQm(exeModel.FileName);
 						}
 					}
 				}
@@ -285,7 +285,7 @@ namespace QmToolPro
 			}
 			else
 			{
-				pbarTxt.Text = "下载失败" + aa;
+				pbarTxt.Text = "下载失败" + error;
 			}
 		}
 

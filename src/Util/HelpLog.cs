@@ -9,17 +9,17 @@ namespace QmToolPro.Util
 
 		private static string CreateDir(LogType type)
 		{
-			string text = AppDomain.CurrentDomain.BaseDirectory + "Log";
-			if (!Directory.Exists(text))
+			string logDir = AppDomain.CurrentDomain.BaseDirectory + "Log";
+			if (!Directory.Exists(logDir))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(logDir);
 			}
-			string text2 = Path.Combine(text, DateTime.Now.ToString("yyyyMMdd") + type.ToString() + ".txt");
-			if (!File.Exists(text2))
+			string logFile = Path.Combine(logDir, DateTime.Now.ToString("yyyyMMdd") + type.ToString() + ".txt");
+			if (!File.Exists(logFile))
 			{
-				File.Create(text2).Dispose();
+				File.Create(logFile).Dispose();
 			}
-			return text2;
+			return logFile;
 		}
 
 		public static void ErrFormat(string msg, Exception ex, params object[] arr)
